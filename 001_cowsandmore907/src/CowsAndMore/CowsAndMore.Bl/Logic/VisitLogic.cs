@@ -52,7 +52,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             }
             tabletName = pUtil[0];
 
-            IDictionary<string, string> files = pUtil.ReadFileList(0, "", ContentType.AllFiles, recursionDepthMax: 20, searchDir: androidSearchDir);
+            IDictionary<string, string> files = pUtil.ReadFileList(0, "", depthMax: 20, pathFragment: androidSearchDir);
 
             Logger.WriteSubProperty("Found", files.Count);
             Logger.WriteSubProperty("Message", pUtil.ErrorMessage);
@@ -146,7 +146,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             }
             tabletName = pUtil[0];
 
-            IDictionary<string, string> files = pUtil.ReadFileList(0, "", ContentType.AllFiles, recursionDepthMax: 20, searchDir: androidPicturesDir);
+            IDictionary<string, string> files = pUtil.ReadFileList(0, "", depthMax: 20, pathFragment: androidPicturesDir);
 
             Logger.WriteSubProperty("Found", files.Count);
             Logger.WriteSubProperty("Message", pUtil.ErrorMessage);
@@ -206,7 +206,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             }
             tabletName = pUtil[0];
 
-            IDictionary<string, string> files = pUtil.ReadFileList(0, "", ContentType.AllFiles, recursionDepthMax: 20, searchDir: androidSearchDir);
+            IDictionary<string, string> files = pUtil.ReadFileList(0, "", depthMax: 20, pathFragment: androidSearchDir);
 
             Logger.WriteSubProperty("Found", files.Count);
             Logger.WriteSubProperty("Message", pUtil.ErrorMessage);
