@@ -28,6 +28,7 @@ namespace fendaLia.CowsAndMore.Context
 
         //-------------------------------------------------------------
         public static StringCollection  LicenseList   { get { return settings.LicenseList;  } set { settings.LicenseList  = value; } }
+        public static string            DataStoreUrl  { get { return settings.DataStoreUrl; } set { settings.DataStoreUrl = value; } }
 
 
 

@@ -34,5 +34,17 @@ namespace fendaLia.Properties {
                 this["LicenseList"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://aw.fendalia.de/aw/datastore")]
+        public string DataStoreUrl {
+            get {
+                return ((string)(this["DataStoreUrl"]));
+            }
+            set {
+                this["DataStoreUrl"] = value;
+            }
+        }
     }
 }

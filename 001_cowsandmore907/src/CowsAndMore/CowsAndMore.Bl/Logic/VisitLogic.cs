@@ -264,7 +264,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                 var appId = accessData.Length >= 1 ? accessData[0] : "";
                 var appKey = accessData.Length >= 2 ? accessData[1] : "";
 
-                string? urlList = $"https://aw.fendalia.de/aw/datastore?license={appId}|{appKey}&action=query";
+                string? urlList = $"{AppSettings.DataStoreUrl}?license={appId}|{appKey}&action=query";
                 var respList = WebUtils.ReadStringCollection(string.Format(urlList, Encoding.UTF8));
                 foreach (var r in respList)
                 {
@@ -292,7 +292,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                     continue;
                 }
 
-                string? urlFetch = "https://aw.fendalia.de/aw/datastore?license=" + appId + "|" + appKey+"&visitid="+visitId+"&action=fetch";
+                string? urlFetch = AppSettings.DataStoreUrl + "?license=" + appId + "|" + appKey+"&visitid="+visitId+"&action=fetch";
                 var respFetch = WebUtils.ReadString(string.Format(urlFetch), Encoding.UTF8, 1000);
                 if (string.IsNullOrWhiteSpace(respFetch))
                 {
