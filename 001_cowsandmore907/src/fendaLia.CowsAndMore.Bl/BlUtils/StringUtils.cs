@@ -7,7 +7,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
     {
     public static class StringUtils
         {
-        public static bool HasContent (string raw)
+        public static bool HasContent (this string raw)
             {
             return !string.IsNullOrWhiteSpace (raw);
             }
@@ -51,7 +51,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
         /// <param name="allowedChars">The allowed chars.</param>
         /// <param name="convertLineBreak">if set to <c>true</c> [convert line break]. line breaks are removed instead.</param>
         /// <returns>The filtered string. Contains letters or digits or one of the allowed chars only</returns>
-        public static string FilterLetterDigitAllowed (string raw, char[] allowedChars = null, bool convertLineBreak = false)
+        public static string FilterLetterDigitAllowed (this string raw, char[] allowedChars = null, bool convertLineBreak = false)
             {
             if (string.IsNullOrWhiteSpace (raw))
                 return "";

@@ -309,7 +309,7 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
             var item = parameter as VisitItemViewModel;
             var currVisit = this.visitLogic.GetModelOfId(item?.VisitId);
             if (currVisit == null) return;
-            if (currVisit.VisitId == this.visitShowVM?.Current.VisitId)
+            if (currVisit.VisitId == this.visitShowVM?.Current?.VisitId)
             {
                 MessageBox.Show($"Beratung  {currVisit.FarmName}  wird gerade angezeigt."
                     + $"{Environment.NewLine}Bitte löschen sie nur Beratungen, die nicht angezeigt werden.", "Daten", MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -15,6 +15,7 @@ namespace fendaLia.CowsAndMore.Pl
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            this.DispatcherUnhandledException += this.OnDispatcherUnhandledException;
             Factory.CreateConfigurationLogic().LoadConfiguration();
 
             MainWindow mainWindow = new MainWindow();
