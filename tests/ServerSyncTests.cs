@@ -27,6 +27,8 @@ namespace fendaLia.Tests
             try
             {
                 AppSettings.DataStoreUrl = $"http://127.0.0.1:{port}/aw/datastore";
+                // the first request under Mono can outlast the sync's 1 s timeout: warm the HTTP stack up first
+                new WebClient().DownloadString(AppSettings.DataStoreUrl + "?license=hof1&action=query");
                 AppSettings.LicenseList = new StringCollection { "hof1|geheim" };
 
                 Assert.Equal(2, this.Logic.DownloadVisitsFromServer());
