@@ -31,18 +31,18 @@ namespace fendaLia.CowsAndMore.Bl.DataAnalysis
             var groups = new Dictionary<string, Tuple<string, string, List<double>>>();
             foreach (var property in properties)
             {
-                string keyPrefix = null;
-                string keyIndex = null;
-                string keyPostfix = null;
-                if (PropertyUtils.GetKind(property.Key) != PropertyUtils.PropertyKinds.IndexedNumber
-                    || !PropertyUtils.TrySplitKey(property.Key, ref keyPrefix, ref keyIndex, ref keyPostfix))
+                var groupKey = PropertyUtils.GetNormalizedKey(property.Key, PropertyUtils.PropertyKinds.IndexedNumber);
+                if (groupKey == null)
                 {
                     continue;
                 }
 
-                var groupKey = PropertyUtils.GetNormalizedKey(property.Key, PropertyUtils.PropertyKinds.IndexedNumber);
                 if (!groups.TryGetValue(groupKey, out var group))
                 {
+                    string keyPrefix = null;
+                    string keyIndex = null;
+                    string keyPostfix = null;
+                    PropertyUtils.TrySplitKey(property.Key, ref keyPrefix, ref keyIndex, ref keyPostfix);
                     group = Tuple.Create(keyPrefix, keyPostfix, new List<double>());
                     groups.Add(groupKey, group);
                 }
