@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using fendaLia.CowsAndMore.Bl.BlUtils.Adis;
 using fendaLia.CowsAndMore.Bl.BusinessFactory;
 using fendaLia.CowsAndMore.Bl.DataAnalysis;
+using fendaLia.CowsAndMore.Context;
 using Xunit;
 
 namespace fendaLia.Tests
@@ -11,19 +10,23 @@ namespace fendaLia.Tests
     public class CowConnectTests : VisitTestBase
     {
         [Fact]
-        public void LoadCowConnect_WithoutAnswer_ReadsTheShippedResponse()
+        public void LoadCowConnect_SendsTheSetCredentials_WithoutAnswer_ReadsTheShippedResponse()
         {
             this.WriteVisit(Meier1, VisitJson());
             var consultation = this.Logic.CreateOrUpdateAllVisits()[0].Consultation;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            consultation["CowConnect.LkvUrl"] = $"http://127.0.0.1:{closedPort}/startportalwork";
+            var listener = StartLocalListener(out var baseUrl);
+            var request = listener.GetContextAsync();
+            consultation["CowConnect.LkvUrl"] = baseUrl + "/startportalwork";
             consultation["CowConnect.LkvBetriebNr"] = "276099999999999";
             consultation["CowConnect.LkvStallNr"] = "01";
+            AppSettings.CowConnectUser = "lkv-nutzer";
+            AppSettings.CowConnectPassword = "lkv-kennwort";
 
             Assert.True(Factory.CreateCowConnectLogic().LoadCowConnect(consultation, out var message), message);
+
+            Assert.True(request.Wait(5000));
+            Assert.Equal("Basic " + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("lkv-nutzer:lkv-kennwort")), request.Result.Request.Headers["Authorization"]);
+            listener.Close();
 
             Assert.Equal("2024-01-15", consultation["CowConnect.MilchQPlus.Prueftag"]);
             Assert.Equal("120", consultation["CowConnect.MilchQPlus.Grundgesamtheit"]);

@@ -24,8 +24,15 @@ namespace fendaLia.Tests
             for (var i = 0; i < cells.Length; i++)
             {
                 var row = sheet.CreateRow(i);
-                row.CreateCell(0).SetCellValue("Feld " + i);
-                row.CreateCell(1).SetCellValue(cells[i]);
+                row.CreateCell(0).SetCellValue(i);
+                if (cells[i].StartsWith("="))
+                {
+                    row.CreateCell(1).SetCellFormula(cells[i].Substring(1));
+                }
+                else
+                {
+                    row.CreateCell(1).SetCellValue(cells[i]);
+                }
             }
             using (var stream = File.Create(path))
             {
@@ -104,7 +111,7 @@ namespace fendaLia.Tests
         [Fact]
         public void CreateProtocol_FromExcelTemplate_FillsOneVisit()
         {
-            WriteWorkbook(Path.Combine(Factory.GetTemplateDir(), "Protocol.xlsx"), "{Visit.VisitId}", "x {Erfassung.Betriebsdaten.Stallname}", "{Unbekannt}");
+            WriteWorkbook(Path.Combine(Factory.GetTemplateDir(), "Protocol.xlsx"), "{Visit.VisitId}", "x {Erfassung.Betriebsdaten.Stallname}", "{Unbekannt}", "=1+1");
             var visit = this.Logic.GetModelOfId(Huber);
 
             Assert.Equal(new[] { "Protocol" }, this.Logic.CreateProtocolList("xlsx"));
@@ -115,6 +122,7 @@ namespace fendaLia.Tests
             Assert.Equal(new[] { Huber }, rows[0]);
             Assert.Equal(new[] { "Stall Nord" }, rows[1]);
             Assert.Equal(new[] { "" }, rows[2]);
+            Assert.Equal(new[] { "1+1" }, rows[3]);
         }
     }
 }

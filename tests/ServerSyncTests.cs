@@ -1,7 +1,6 @@
 using System.Collections.Specialized;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using fendaLia.CowsAndMore.Context;
 using Xunit;
@@ -16,17 +15,11 @@ namespace fendaLia.Tests
             this.WriteFile("store/hof1/" + Meier1 + ".json", VisitJson());
             this.WriteFile("store/hof1/" + Huber + ".json", VisitJson("Hof Huber"));
             this.WriteFile("store/hof2/" + Meier2 + ".json", VisitJson());
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
+            var listener = StartLocalListener(out var baseUrl);
             var server = Task.Run(() => DataStore.DataStore.Serve(listener, Path.Combine(this.Root, "store")));
             try
             {
-                AppSettings.DataStoreUrl = $"http://127.0.0.1:{port}/aw/datastore";
+                AppSettings.DataStoreUrl = baseUrl + "/aw/datastore";
                 // the first request under Mono can outlast the sync's 1 s timeout: warm the HTTP stack up first
                 new WebClient().DownloadString(AppSettings.DataStoreUrl + "?license=hof1&action=query");
                 AppSettings.LicenseList = new StringCollection { "hof1|geheim" };

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,6 +24,21 @@ namespace fendaLia.Tests
         public string Root { get; }
 
         public string DeviceRoot { get; }
+
+        /// <summary>
+        /// Starts an HTTP listener on a free port of this machine; returns it with its base URL "http://127.0.0.1:port".
+        /// </summary>
+        public static HttpListener StartLocalListener(out string baseUrl)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            baseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(baseUrl + "/");
+            listener.Start();
+            return listener;
+        }
 
         /// <summary>
         /// Writes a file below the root, making its folders; returns its full path.

@@ -29,6 +29,8 @@ namespace fendaLia.CowsAndMore.Context
         //-------------------------------------------------------------
         public static StringCollection  LicenseList   { get { return settings.LicenseList;  } set { settings.LicenseList  = value; } }
         public static string            DataStoreUrl  { get { return settings.DataStoreUrl; } set { settings.DataStoreUrl = value; } }
+        public static string            CowConnectUser     { get { return settings.CowConnectUser;     } set { settings.CowConnectUser     = value; } }
+        public static string            CowConnectPassword { get { return settings.CowConnectPassword; } set { settings.CowConnectPassword = value; } }
 
 
 

@@ -46,5 +46,29 @@ namespace fendaLia.Properties {
                 this["DataStoreUrl"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("YOUR_USER")]
+        public string CowConnectUser {
+            get {
+                return ((string)(this["CowConnectUser"]));
+            }
+            set {
+                this["CowConnectUser"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("YOUR_PASSWORD")]
+        public string CowConnectPassword {
+            get {
+                return ((string)(this["CowConnectPassword"]));
+            }
+            set {
+                this["CowConnectPassword"] = value;
+            }
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace fendaLia.CowsAndMore.Pl.VisitShowModule
 
             var consultation = this.currentVisitFrame.Consultation;
             consultation["CowConnect.LkvUrl"] = this.GetLkvUrl(this.LkvTyp);
-            consultation["CowConnect.LkvBetriebNr"] = "276099999999999";
+            consultation["CowConnect.LkvBetriebNr"] = this.LkvBetrNr.FilterLetterDigitAllowed(null, false);
             consultation["CowConnect.LkvStallNr"] = this.LkvStallNr.FilterLetterDigitAllowed(null, false);
 
             var result_message = "";

@@ -82,7 +82,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils.ExportImport
                                     break;
                                     }
 
-                                cellValueStr = exel_cell.StringCellValue?.Trim ();
+                                cellValueStr = exel_cell.CellType == CellType.String ? exel_cell.StringCellValue?.Trim () : "";
                                 if (!string.IsNullOrWhiteSpace (cellValueStr))
                                     {
                                     int idx_curly_brackets_start = 0;

@@ -77,11 +77,11 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils.ExportImport
                                 {
                                 if (exel_cell.CellType == CellType.Formula)
                                     {
-                                    cellValueStr = evaluator.Evaluate (exel_cell).StringValue.Trim ();
+                                    cellValueStr = evaluator.Evaluate (exel_cell).StringValue?.Trim ();
                                     }
                                 else
                                     {
-                                    cellValueStr = exel_cell.StringCellValue?.Trim ();
+                                    cellValueStr = exel_cell.CellType == CellType.String ? exel_cell.StringCellValue?.Trim () : "";
                                     }
                                 if (!string.IsNullOrWhiteSpace (cellValueStr))
                                     {

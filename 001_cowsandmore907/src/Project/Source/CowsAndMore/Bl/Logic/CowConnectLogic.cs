@@ -44,7 +44,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                     { "PIE-PROJECT", "COWCONNECT" },
                 }
             };
-            webSettings.SetAuthorization("YOUR_USER", "YOUR_PASSWORD");
+            webSettings.SetAuthorization(AppSettings.CowConnectUser, AppSettings.CowConnectPassword);
 
             string cowConnectResponse = WebUtils.ReadStringPost(query, cowConnectUrl, out int statusCode, null, 1000, webSettings);
 
