@@ -57,9 +57,9 @@ namespace fendaLia.CowsAndMore.Context
         {
             string exePath  = GetExeDir();
             String progFile = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            String progFil6 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+            String progFileX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
             //-----------
-            if (exePath.StartsWith(progFile) || exePath.StartsWith(progFil6))
+            if (exePath.StartsWith(progFile) || exePath.StartsWith(progFileX86))
             {
                 // install in Programm Data with special root name!
                 //    C:\ProgramData\fendaLia\WpfApp2.exe        <= C:\Program Files (x86)\proPlant\WpfApp2.exe

@@ -88,9 +88,9 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
 
                 if (settings?.WebHeaders != null)
                     {
-                    foreach (string webName in settings?.WebHeaders)
+                    foreach (string webName in settings.WebHeaders)
                         {
-                        string webHeader = settings?.WebHeaders[webName];
+                        string webHeader = settings.WebHeaders[webName];
                         switch (webName)
                             {
                             case "Accept":
@@ -114,7 +114,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
 
                 if (!string.IsNullOrWhiteSpace (settings?.WebAuth))
                     {
-                    ((NameValueCollection)request.Headers)["Authorization"] = settings.WebAuth;
+                    request.Headers["Authorization"] = settings.WebAuth;
                     }
 
                 var data = Encoding.UTF8.GetBytes (postContent);
@@ -129,13 +129,13 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
                     try
                         {
                         var response = (HttpWebResponse)request.GetResponse ();
-                        content = new StreamReader (response.GetResponseStream (), Encoding.UTF8).ReadToEnd ().ToString ();
+                        content = new StreamReader (response.GetResponseStream (), Encoding.UTF8).ReadToEnd ();
                         status = response.StatusCode;
                         }
                     catch (WebException ex)
                         {
                         var response = (HttpWebResponse)ex.Response;
-                        content = new StreamReader (response.GetResponseStream (), Encoding.UTF8).ReadToEnd ().ToString ();
+                        content = new StreamReader (response.GetResponseStream (), Encoding.UTF8).ReadToEnd ();
                         status = response.StatusCode;
                         }
                     });

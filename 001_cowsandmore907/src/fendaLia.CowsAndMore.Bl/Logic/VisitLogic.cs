@@ -61,18 +61,18 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             var outDir = BusinessFactory.Factory.GetVisitDir();
             foreach (var file in files)
             {
-                var worksFile = file.Value;
-                Logger.WriteSubProperty("Available", worksFile);
+                var devicePath = file.Value;
+                Logger.WriteSubProperty("Available", devicePath);
 
-                if (!worksFile.EndsWith(androidDirSep))
+                if (!devicePath.EndsWith(androidDirSep))
                 {
-                    var index = worksFile.IndexOf(androidSearchDir, StringComparison.OrdinalIgnoreCase);
-                    if (index < 0 || worksFile.EndsWith("zip"))
+                    var index = devicePath.IndexOf(androidSearchDir, StringComparison.OrdinalIgnoreCase);
+                    if (index < 0 || devicePath.EndsWith("zip"))
                         continue;
 
                     if (StringUtils.HasContent(filterName))
                     {
-                        if (!worksFile.Contains(filterName)) continue;
+                        if (!devicePath.Contains(filterName)) continue;
                     }
 
                     // (ColdStore-Import)   .../Android/data/de.fendalia.CowsAndMore/files/Pictures/6a58ac04-9fde-474f-9d3a-6e64daf57ef3/2018-02-23_12-42-50_visit.json
@@ -82,10 +82,10 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                     string outFile = null;
                     try
                     {
-                        var subFile = worksFile.Substring(index + androidSearchDir.Length).Split(androidDirSep.ToCharArray(), 2);
+                        var subFile = devicePath.Substring(index + androidSearchDir.Length).Split(androidDirSep.ToCharArray(), 2);
                         var visitId = subFile[0];
-                        var fileGui = subFile[1];
-                        outFile = Path.Combine(visitId, fileGui);
+                        var fileName = subFile[1];
+                        outFile = Path.Combine(visitId, fileName);
                     }
                     catch (Exception)
                     {
@@ -156,12 +156,12 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             var visits = BusinessFactory.Factory.GetKnownVisits();
             foreach (var file in files)
             {
-                var worksFile = file.Value;
-                Logger.WriteSubProperty("Available", worksFile);
+                var devicePath = file.Value;
+                Logger.WriteSubProperty("Available", devicePath);
 
-                if (worksFile.EndsWith(androidDirSep)
-                    || worksFile.IndexOf(androidPicturesDir, StringComparison.OrdinalIgnoreCase) < 0
-                    || worksFile.EndsWith("zip")
+                if (devicePath.EndsWith(androidDirSep)
+                    || devicePath.IndexOf(androidPicturesDir, StringComparison.OrdinalIgnoreCase) < 0
+                    || devicePath.EndsWith("zip")
                     || !DateTime.TryParseExact(Path.GetFileNameWithoutExtension(file.Value), "yyyyMMdd_HHmmss",
                         CultureInfo.InvariantCulture, DateTimeStyles.None, out var outDateTime))
                     continue;
@@ -265,7 +265,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                 var appKey = accessData.Length >= 2 ? accessData[1] : "";
 
                 string? urlList = $"{AppSettings.DataStoreUrl}?license={appId}|{appKey}&action=query";
-                var respList = WebUtils.ReadStringCollection(string.Format(urlList, Encoding.UTF8));
+                var respList = WebUtils.ReadStringCollection(urlList, Encoding.UTF8);
                 foreach (var r in respList)
                 {
                     licenseList.Add(new Tuple<string, string, string>(appId, appKey, r));
@@ -293,7 +293,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                 }
 
                 string? urlFetch = AppSettings.DataStoreUrl + "?license=" + appId + "|" + appKey+"&visitid="+visitId+"&action=fetch";
-                var respFetch = WebUtils.ReadString(string.Format(urlFetch), Encoding.UTF8, 1000);
+                var respFetch = WebUtils.ReadString(urlFetch, Encoding.UTF8, 1000);
                 if (string.IsNullOrWhiteSpace(respFetch))
                 {
                     continue;
@@ -345,11 +345,10 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                     //--------------------
                     // Berechnen der Statistikwerte
                     IndexedPropertyStatistic.Calculate(visitFrame.Consultation.Properties, StatisticFunction.All);
-                    var outDict = visitFrame.Consultation.Properties;
 
                     //--------------------
 
-                    exporter.Write(outDict);
+                    exporter.Write(visitFrame.Consultation.Properties);
                     cnt++;
                 }
 
@@ -429,17 +428,17 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             Logger.WriteSubProperty("Dirs", subDirs.Length);
 
             var visitFrames = new List<VisitFrame>(subDirs.Length);
-            foreach (var subDir1 in subDirs)
+            foreach (var subDir in subDirs)
             {
-                Logger.WriteSubProperty("Checking", subDir1);
+                Logger.WriteSubProperty("Checking", subDir);
 
-                var dirFiles = Directory.GetFiles(subDir1, "*.json");
+                var dirFiles = Directory.GetFiles(subDir, "*.json");
                 if (dirFiles.Length == 0)
                 {
                     continue;
                 }
 
-                var visitAndTime = Path.GetFileName(subDir1)?.Split(VisitFrame.VisitSeparator);
+                var visitAndTime = Path.GetFileName(subDir)?.Split(VisitFrame.VisitSeparator);
                 if (visitAndTime == null || visitAndTime.Length != 2)
                     continue;
 
@@ -473,7 +472,6 @@ namespace fendaLia.CowsAndMore.Bl.Logic
         {
             if (visitId == null) throw new ArgumentNullException(nameof(visitId));
 
-            BusinessFactory.Factory.GetKnownVisits();
             return BusinessFactory.Factory.GetKnownVisits().FirstOrDefault(v => v.VisitId == visitId);
         }
 
@@ -536,7 +534,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             var images = new List<VisitImage>(files.Length);
             foreach (var imagePath in files)
             {
-                if (!VisitImage.SupportedImapeTypes.Contains(Path.GetExtension(imagePath)))
+                if (!VisitImage.SupportedImageTypes.Contains(Path.GetExtension(imagePath)))
                     continue;
                 var visitImage = new VisitImage(imagePath);
                 images.Add(visitImage);
@@ -588,10 +586,10 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                 return false;
             }
 
-            var pathTemplateWord = BusinessFactory.Factory.GetTemplatePath(protocolName, protocolType);
-            if (!File.Exists(pathTemplateWord))
+            var pathTemplate = BusinessFactory.Factory.GetTemplatePath(protocolName, protocolType);
+            if (!File.Exists(pathTemplate))
             {
-                Logger.WriteError($"Template for protocol not found:  Path=>{pathTemplateWord}<");
+                Logger.WriteError($"Template for protocol not found:  Path=>{pathTemplate}<");
                 return false;
             }
 
@@ -640,12 +638,12 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             {
                 try
                 {
-                    var protocolNameCopy = Path.GetFileNameWithoutExtension(pathTemplateWord) + $"-{(short)Stopwatch.GetTimestamp():x4}" + Path.GetExtension(pathTemplateWord);
+                    var protocolNameCopy = Path.GetFileNameWithoutExtension(pathTemplate) + $"-{(short)Stopwatch.GetTimestamp():x4}" + Path.GetExtension(pathTemplate);
                     var protocolPathOut = Path.Combine(visitDir, protocolNameCopy);
                     
                     try
                     {
-                        File.Copy(pathTemplateWord, protocolPathOut, true);
+                        File.Copy(pathTemplate, protocolPathOut, true);
                     }
                     catch (Exception)
                     {

@@ -9,7 +9,7 @@ namespace fendaLia.CowsAndMore.Bl.Visit
     /// </summary>
     public class VisitImage : IComparable<VisitImage>
     {
-        public static readonly ISet<string> SupportedImapeTypes = new HashSet<string>(new[] { ".jpg", ".jpeg", ".png", ".bmp" }, StringComparer.OrdinalIgnoreCase);
+        public static readonly ISet<string> SupportedImageTypes = new HashSet<string>(new[] { ".jpg", ".jpeg", ".png", ".bmp" }, StringComparer.OrdinalIgnoreCase);
 
         public VisitImage(string imagePath)
         {

@@ -107,7 +107,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils.ExportImport
                 }
             else if (tokenType == JTokenType.String)
                 {
-                return value.ToString ();
+                return value;
                 }
             else if (tokenType == JTokenType.Boolean)
                 {
