@@ -141,8 +141,8 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
 
         public void UpdateVM()
         {
-            var VisitList = this.visitLogic.CreateOrUpdateAllVisits();
-            this.BuildDataTree(VisitList);
+            var visitList = this.visitLogic.CreateOrUpdateAllVisits();
+            this.BuildDataTree(visitList);
             this.RaisePropertyChanged(nameof(Farms));
         }
 
@@ -156,8 +156,8 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
         private void ItemRefreshAction(object parameter)
         {
             Mouse.OverrideCursor = Cursors.Wait;
-            var VisitList = this.visitLogic.CreateOrUpdateAllVisits();
-            this.BuildDataTree(VisitList);
+            var visitList = this.visitLogic.CreateOrUpdateAllVisits();
+            this.BuildDataTree(visitList);
             this.RaisePropertyChanged(nameof(Farms));
             Mouse.OverrideCursor = null;
         }
@@ -178,8 +178,8 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
             catch (Exception)
             { }
 
-            var VisitList = this.visitLogic.CreateOrUpdateAllVisits();
-            this.BuildDataTree(VisitList);
+            var visitList = this.visitLogic.CreateOrUpdateAllVisits();
+            this.BuildDataTree(visitList);
             this.RaisePropertyChanged(nameof(Farms));
 
             int picCount = 0;
@@ -235,8 +235,8 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
 
             var syncCount = this.visitLogic.DownloadVisitsFromServer();
 
-            var VisitList = this.visitLogic.CreateOrUpdateAllVisits();
-            this.BuildDataTree(VisitList);
+            var visitList = this.visitLogic.CreateOrUpdateAllVisits();
+            this.BuildDataTree(visitList);
             this.RaisePropertyChanged(nameof(Farms));
 
             Mouse.OverrideCursor = null;
@@ -257,11 +257,11 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
             Mouse.OverrideCursor = Cursors.Wait;
 
             List<string> visitIdList = new List<string>();
-            foreach (FarmItemViewModel family in this.Farms)
+            foreach (FarmItemViewModel farm in this.Farms)
             {
-                foreach (VisitItemViewModel member in family.VisitList)
+                foreach (VisitItemViewModel visitItem in farm.VisitList)
                 {
-                    visitIdList.Add(member.VisitId);
+                    visitIdList.Add(visitItem.VisitId);
                 }
             }
             int exportCount;
@@ -292,11 +292,11 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
             var visit = this.visitLogic.GetModelOfId(item?.VisitId);
             this.visitLogic.EnsureImagesOfVisit(visit);
             this.visitShowVM.UpdateVM(visit);
-            foreach (FarmItemViewModel family in this.Farms)
+            foreach (FarmItemViewModel farm in this.Farms)
             {
-                foreach (VisitItemViewModel member in family.VisitList)
+                foreach (VisitItemViewModel visitItem in farm.VisitList)
                 {
-                    member.IsActive = false;
+                    visitItem.IsActive = false;
                 }
             }
             if (item != null)
@@ -363,14 +363,14 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
         private void BuildDataTree(List<VisitFrame> visitList)
         {
             visitList.Sort();
-            List<FarmItemViewModel> Farms = new List<FarmItemViewModel>();
+            List<FarmItemViewModel> farms = new List<FarmItemViewModel>();
             FarmItemViewModel currFarm = null;
             foreach (VisitFrame visit in visitList)
             {
                 if ((currFarm == null) || !currFarm.FarmId.Equals(visit.FarmId))
                 {
                     currFarm = new FarmItemViewModel { FarmId = visit.FarmId, FarmName = visit.FarmName, FarmVisitLast = visit.VisitDateTime, VisitList = new List<VisitItemViewModel>() };
-                    Farms.Add(currFarm);
+                    farms.Add(currFarm);
                 }
                 VisitItemViewModel newVisit = new VisitItemViewModel {
                     ItemParent = this,
@@ -384,27 +384,27 @@ namespace fendaLia.CowsAndMore.Pl.CntrlModule
                 };
                 currFarm.VisitList.Add(newVisit);
             }
-            foreach (FarmItemViewModel family in Farms)
+            foreach (FarmItemViewModel farm in farms)
             {
-                family.FarmVisitCount = family.VisitList.Count;
-                family.VisitList.Sort();
-                family.VisitList.Reverse();
-                family.FarmName = this.FarmNameOfVisitList(family.VisitList);
-                family.FarmVisitLast = family.VisitList[0].VisitDateTime;
+                farm.FarmVisitCount = farm.VisitList.Count;
+                farm.VisitList.Sort();
+                farm.VisitList.Reverse();
+                farm.FarmName = this.FarmNameOfVisitList(farm.VisitList);
+                farm.FarmVisitLast = farm.VisitList[0].VisitDateTime;
             }
-            Farms.Sort();
-            Farms.Reverse();
-            this.Farms = Farms;        
+            farms.Sort();
+            farms.Reverse();
+            this.Farms = farms;        
         }
 
         private string FarmNameOfVisitList(List<VisitItemViewModel> visitList)
         {
             var name = "ID=" + visitList[0].FarmName;
-            foreach (var member in visitList)
+            foreach (var visitItem in visitList)
             {
-                if (member.FarmId != member.FarmName)
+                if (visitItem.FarmId != visitItem.FarmName)
                 {
-                    name = member.FarmName;
+                    name = visitItem.FarmName;
                     break;
                 }
             }

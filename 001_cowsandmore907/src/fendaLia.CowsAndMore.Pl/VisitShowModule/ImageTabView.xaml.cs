@@ -176,9 +176,9 @@ namespace fendaLia.CowsAndMore.Pl.VisitShowModule
 
             foreach (var visitImage in visitFrame.Images)
             {
-                var newImages = new ImageItemViewModel().Init();
-                newImages.UpdateVM(visitImage);
-                this.Images.Add(newImages);
+                var newImage = new ImageItemViewModel().Init();
+                newImage.UpdateVM(visitImage);
+                this.Images.Add(newImage);
             }
         }
     }
