@@ -265,29 +265,29 @@ namespace fendaLia.PortableDeviceUtil
         /// <param name="pathFragment"></param>
         private void AddFiles(PortableDeviceFolder folder, string currPath, IDictionary<string, string> fileList, string pathFragment)
         {
-            foreach (PortableDeviceObject device in folder.Files)
+            foreach (PortableDeviceObject deviceObject in folder.Files)
             {
-                string deviceName = currPath + device.Name;
-                string deviceId = device.Id;
+                string objectPath = currPath + deviceObject.Name;
+                string objectId = deviceObject.Id;
 
-                if (device is PortableDeviceFolder)
+                if (deviceObject is PortableDeviceFolder)
                 {
-                    deviceName += this.sepDir;
-                    fileList.Add(deviceId, deviceName);
-                    AddFiles((PortableDeviceFolder)device, deviceName, fileList, pathFragment);
+                    objectPath += this.sepDir;
+                    fileList.Add(objectId, objectPath);
+                    AddFiles((PortableDeviceFolder)deviceObject, objectPath, fileList, pathFragment);
                 }
 
-                if (device is PortableDeviceFile)
+                if (deviceObject is PortableDeviceFile)
                 {
                     if (String.IsNullOrWhiteSpace(pathFragment))
                     {
-                        fileList.Add(deviceId, deviceName);
+                        fileList.Add(objectId, objectPath);
                     }
                     else
                     {
                         if (currPath.Contains(pathFragment))
                         {
-                            fileList.Add(deviceId, deviceName);
+                            fileList.Add(objectId, objectPath);
                         }
                     }
                 }
