@@ -256,7 +256,7 @@ namespace fendaLia.CowsAndMore.Bl.Logic
            
             var cnt = 0;
 
-            var licenseList = new List<Tuple<string, string, string>>(5);
+            var serverVisits = new List<Tuple<string, string, string>>(5);
 
             foreach (var license in AppSettings.LicenseList)
             {
@@ -268,18 +268,18 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                 var respList = WebUtils.ReadStringCollection(urlList, Encoding.UTF8);
                 foreach (var r in respList)
                 {
-                    licenseList.Add(new Tuple<string, string, string>(appId, appKey, r));
+                    serverVisits.Add(new Tuple<string, string, string>(appId, appKey, r));
                 }
             }
 
-            Logger.WriteSubProperty("Found on Server", licenseList.Count);
+            Logger.WriteSubProperty("Found on Server", serverVisits.Count);
             var outDir = BusinessFactory.Factory.GetVisitDir();
 
-            foreach (var license in licenseList)
+            foreach (var serverVisit in serverVisits)
             {
-                var appId = license.Item1;
-                var appKey = license.Item2;
-                var visitId = license.Item3;
+                var appId = serverVisit.Item1;
+                var appKey = serverVisit.Item2;
+                var visitId = serverVisit.Item3;
 
                 var filePath = Path.Combine(outDir, visitId, "BeratungAnonym.json");
                 if (!IsInsideDirectory(outDir, filePath))
