@@ -242,8 +242,6 @@ namespace fendaLia.PortableDeviceUtil
 
                 PortableDeviceFolder rootFolder = device.GetContents(startObjectId, depthMax, widthMax, pathSequence);
 
-                device.Disconnect();
-
                 string currPath = rootFolder.Name + this.sepDir;
 
                 AddFiles(rootFolder, currPath, fileList, pathFragment);
@@ -251,6 +249,10 @@ namespace fendaLia.PortableDeviceUtil
             catch (Exception ex)
             {
                 ErrorMessage = ex.Message;
+            }
+            finally
+            {
+                device.Disconnect();
             }
 
             return fileList;
@@ -310,12 +312,14 @@ namespace fendaLia.PortableDeviceUtil
                 device.Connect();
 
                 newFolderId = device.CreateFolder(parentFolderId, newFolderName);
-
-                device.Disconnect();
             }
             catch (Exception ex)
             {
                 ErrorMessage = ex.Message;
+            }
+            finally
+            {
+                device.Disconnect();
             }
 
             return newFolderId;
@@ -336,12 +340,14 @@ namespace fendaLia.PortableDeviceUtil
                 device.Connect();
 
                 status = device.DownloadFromDevice(fileId, saveToPath);
-
-                device.Disconnect();
             }
             catch (Exception ex)
             {
                 ErrorMessage = ex.Message;
+            }
+            finally
+            {
+                device.Disconnect();
             }
 
             if (status < 0)
@@ -365,12 +371,14 @@ namespace fendaLia.PortableDeviceUtil
                 device.Connect();
 
                 status = device.UploadToDevice(parentFolderId, loadFromPath);
-
-                device.Disconnect();
             }
             catch (Exception ex)
             {
                 ErrorMessage = ex.Message;
+            }
+            finally
+            {
+                device.Disconnect();
             }
 
             if (status < 0)
