@@ -43,7 +43,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
             {
             val /= precision;
             val += 0.5;
-            val = Math.Truncate (val);
+            val = Math.Floor (val);
             val *= precision;
             return val;
             }

@@ -128,19 +128,20 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils
                     {
                     try
                         {
-                        var response = (HttpWebResponse)request.GetResponse ();
+                        using var response = (HttpWebResponse)request.GetResponse ();
                         content = new StreamReader (response.GetResponseStream (), Encoding.UTF8).ReadToEnd ();
                         status = response.StatusCode;
                         }
                     catch (WebException ex)
                         {
-                        var response = (HttpWebResponse)ex.Response;
+                        using var response = (HttpWebResponse)ex.Response;
                         content = new StreamReader (response.GetResponseStream (), Encoding.UTF8).ReadToEnd ();
                         status = response.StatusCode;
                         }
                     });
 
-                Task.Run (action).Wait (millisecondsTimeout);
+                if (!Task.Run (action).Wait (millisecondsTimeout))
+                    return "";
                 }
             catch (Exception ex)
                 {

@@ -65,13 +65,15 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                 import.Open(files[0]);
 
                 import.Read(properties);
-
-                import.Close();
             }
             catch (Exception ex)
             {
                 Logger.WriteException(ex);
                 return false;
+            }
+            finally
+            {
+                import.Close();
             }
 
 

@@ -119,8 +119,9 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        Logger.WriteException(e);
                     }
                 }
             }
@@ -177,8 +178,12 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                     var outPath = Path.Combine(outDir, visit.VisitId, $"{cameraPrefix}{Path.GetFileName(file.Value)}");
                     if (downloadAlways || !File.Exists(outPath))
                     {
+                        pUtil.ErrorMessage = pUtil.ErrorNone;
                         pUtil.DownloadFile(file.Key, outPath);
-                        cnt++;
+                        if (pUtil.ErrorMessage == pUtil.ErrorNone)
+                        {
+                            cnt++;
+                        }
                     }
                 }
             }
@@ -242,8 +247,9 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                             cnt++;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        Logger.WriteException(e);
                     }
                 }
             }
@@ -382,8 +388,10 @@ namespace fendaLia.CowsAndMore.Bl.Logic
             {
                 File.Copy(templateExcelPath, outFile, true);
             }
-            catch (Exception) 
+            catch (Exception e) 
             {
+                Logger.WriteException(e);
+                return -1;
             }
 
             IExport exporter = BusinessFactory.Factory.CreateExcelExport(true);
@@ -645,8 +653,10 @@ namespace fendaLia.CowsAndMore.Bl.Logic
                     {
                         File.Copy(pathTemplate, protocolPathOut, true);
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        Logger.WriteException(e);
+                        return false;
                     }
 
                     exporter.Open(protocolPathOut);

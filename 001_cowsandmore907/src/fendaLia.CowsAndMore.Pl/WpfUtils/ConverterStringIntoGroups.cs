@@ -9,7 +9,7 @@ namespace fendaLia.CowsAndMore.Pl.WpfUtils
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string wertString = value.ToString();
+            string wertString = value?.ToString();
             string parmString = parameter.ToString();
             wertString = UngroupText(wertString);
 

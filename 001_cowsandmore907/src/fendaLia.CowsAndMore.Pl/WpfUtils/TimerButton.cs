@@ -12,6 +12,7 @@ namespace fendaLia.CowsAndMore.Pl.WpfUtils
         public TimerButton()
         {
             this.Loaded += this.TimerButton_Loaded;
+            this.Unloaded += (sender, e) => this.Stop();
             this.Interval = 10000;
         }
 

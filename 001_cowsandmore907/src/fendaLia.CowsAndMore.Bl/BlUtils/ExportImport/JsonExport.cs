@@ -60,7 +60,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils.ExportImport
             try
                 {
                 // reader and writer streams.
-                var inputReader = new JsonTextReader (File.OpenText (filePath));
+                using var inputReader = new JsonTextReader (File.OpenText (filePath));
 
                 inputReader.FloatParseHandling = FloatParseHandling.Double;
                 inputReader.DateParseHandling = DateParseHandling.None;
@@ -81,7 +81,7 @@ namespace fendaLia.CowsAndMore.Bl.BlUtils.ExportImport
                         }
                     }
 
-                var outputWriter = new JsonTextWriter (File.CreateText (filePathTest));
+                using var outputWriter = new JsonTextWriter (File.CreateText (filePathTest));
                 outputWriter.FloatFormatHandling = FloatFormatHandling.DefaultValue;
                 outputWriter.DateFormatHandling = DateFormatHandling.IsoDateFormat;
 
